@@ -119,13 +119,13 @@ public class Globals
                     b2[bytes_written++] = bytes[j];
             }
 
-            bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol\\temp.bin", System.IO.FileMode.OpenOrCreate));
+            bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol/temp.bin", System.IO.FileMode.OpenOrCreate));
             bw.Write(b2, 0, bytes_written);
             bw.Close();
             if (File.Exists(file))
                 File.Delete(file);
-            File.Copy("sol\\temp.bin", file);
-            File.Delete("sol\\temp.bin");
+            File.Copy("sol/temp.bin", file);
+            File.Delete("sol/temp.bin");
         }
         catch (Exception ex)
         { MessageBox.Show(ex.ToString()); }

@@ -137,16 +137,16 @@ namespace LegacyMissionImporter
                     else
                         b2[bytes_written++] = bytes[j];
                 }
-                // The scratch file sol\temp.bin is created, copied over the target and deleted, so
+                // The scratch file sol/temp.bin is created, copied over the target and deleted, so
                 // the sol folder must exist in the working directory.
-                bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol\\temp.bin", System.IO.FileMode.OpenOrCreate));
+                bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol/temp.bin", System.IO.FileMode.OpenOrCreate));
                 bw.Write(b2, 0, bytes_written);
                 bw.Close();
 
                 if (File.Exists(file))
                    File.Delete(file);
-                File.Copy("sol\\temp.bin", file);
-                File.Delete("sol\\temp.bin");
+                File.Copy("sol/temp.bin", file);
+                File.Delete("sol/temp.bin");
             }
             catch (Exception ex)
             { MessageBox.Show(ex.ToString()); }
@@ -283,17 +283,17 @@ namespace LegacyMissionImporter
             BinarySearchReplace("temp.sol", "stl" + oldN, "STL" + newMissionFileName);
             BinarySearchReplace("temp_objectives.xml", "stl" + oldN, "STL" + newMissionFileName);
 
-            string fileName = "missions\\stl"+ newMissionFileName + "R.drl";
+            string fileName = "missions/stl"+ newMissionFileName + "R.drl";
             if (File.Exists(fileName))
                 File.Delete(fileName);
             File.Copy("temp.drl", fileName );
 
-            fileName = "missions\\stl" + newMissionFileName + "S.dsl";
+            fileName = "missions/stl" + newMissionFileName + "S.dsl";
             if (File.Exists(fileName))
                 File.Delete(fileName);
             File.Copy("temp.dsl",fileName);
 
-            fileName = "sol\\stl" + newMissionFileName + ".sol";
+            fileName = "sol/stl" + newMissionFileName + ".sol";
             if (File.Exists(fileName))
                 File.Delete(fileName);
             // The SOL copy is guarded because ImportFile creates no temp.sol when that blob is
@@ -301,7 +301,7 @@ namespace LegacyMissionImporter
             if (File.Exists("temp.sol"))
                 File.Copy("temp.sol",fileName);
 
-            fileName = "objectives\\stl" + newMissionFileName + "_objectives.xml";
+            fileName = "objectives/stl" + newMissionFileName + "_objectives.xml";
             if (File.Exists(fileName))
                 File.Delete(fileName);
             File.Copy("temp_objectives.xml", fileName);

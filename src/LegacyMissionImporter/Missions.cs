@@ -1,6 +1,6 @@
 /*
  * Holds the campaign mission list as a DataTable, read from and written to
- * campaign\Legacy\LegacyMissions.xml. Load turns each named XML node except the ShellSettings root
+ * campaign/Legacy/LegacyMissions.xml. Load turns each named XML node except the ShellSettings root
  * into a row, taking the display name from the label table when one exists. FindMission looks up a
  * row by SOL file name, and optionally by mission name. Save writes the table back as one element
  * per mission through a temporary file.
@@ -44,7 +44,7 @@ namespace LegacyMissionImporter
             DataRow row;
             // Paths are relative to the working directory. A missing file makes Load return false,
             // and btnGo_Click then stops the import.
-            String fileName = "campaign\\Legacy\\LegacyMissions.xml";
+            String fileName = "campaign/Legacy/LegacyMissions.xml";
             if(!File.Exists(fileName))
                 return false;
 
@@ -119,9 +119,9 @@ namespace LegacyMissionImporter
         {
             // The XML is written to a .xmlx temp file and only then copied over the real file. A
             // failure while writing leaves the old campaign file untouched.
-            string tempFile = "campaign\\Legacy\\LegacyMissions.xmlx";
+            string tempFile = "campaign/Legacy/LegacyMissions.xmlx";
 
-            String realFile = "campaign\\Legacy\\LegacyMissions.xml";
+            String realFile = "campaign/Legacy/LegacyMissions.xml";
             TextWriter textWriter = new StreamWriter(tempFile);
             textWriter.WriteLine("<ShellSettings sequence=\"false\" name=\"LegacyMissions\">");
 
