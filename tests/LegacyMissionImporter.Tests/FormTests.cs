@@ -33,9 +33,7 @@ namespace LegacyMissionImporter.Tests
             Process[] running = Enumerable.Range(0, copies).Select(i => Process.Start(exe, "30")).ToArray();
             try
             {
-                Form1 form = null;
-                Assert.Equal(1, CloseBoxes(() => form = StartForm()));
-                Assert.False(form.Visible);
+                Assert.False(StartForm(1).Visible);
             }
             finally
             {

@@ -53,10 +53,11 @@ namespace LegacyMissionImporter.Tests
             return boxes;
         }
 
-        protected static Form1 StartForm()
+        /// <summary>Opens the window as Program does, checking how many message boxes it showed.</summary>
+        protected static Form1 StartForm(int boxes = 0)
         {
-            Form1 form = new Form1();
-            form.Show();
+            Form1 form = null;
+            Assert.Equal(boxes, CloseBoxes(() => { form = new Form1(); form.Show(); }));
             return form;
         }
 
