@@ -28,8 +28,6 @@ namespace LegacyMissionImporter.Tests
         {
             string exe = Path.Combine(Dir, processName);
             File.Copy("/bin/sleep", exe);
-            Process chmod = Process.Start("chmod", "+x " + exe);
-            chmod.WaitForExit();
             Process[] running = Enumerable.Range(0, copies).Select(i => Process.Start(exe, "30")).ToArray();
             try
             {
@@ -55,15 +53,10 @@ namespace LegacyMissionImporter.Tests
                     Control[] all = dlg.Controls.Cast<Control>().ToArray();
                     all.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = package;
                     all.OfType<Button>().First(b => b.Text == "Open").PerformClick();
-                    return false;
                 });
                 Assert.Equal(package, Find<TextBox>(form, "tbSource").Text);
 
-                CloseBoxes(browse.PerformClick, dlg =>
-                {
-                    dlg.Controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick();
-                    return false;
-                });
+                CloseBoxes(browse.PerformClick, dlg => dlg.Controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick());
                 Assert.Equal("", Find<TextBox>(form, "tbSource").Text);
             }
         }

@@ -5,6 +5,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -36,8 +37,8 @@ namespace LegacyMissionImporter.Tests
             Directory.Delete(Dir, true);
         }
 
-        /// <summary>Runs the action while a timer answers each open message box; returns how many there were.</summary>
-        protected static int CloseBoxes(Action action, Func<Form, bool> dialog = null)
+        /// <summary>Runs the action while a timer closes each message box and hands each file dialog to <paramref name="dialog"/>; returns how many boxes there were.</summary>
+        protected static int CloseBoxes(Action action, Action<Form> dialog = null)
         {
             int boxes = 0;
             Timer timer = new Timer { Interval = 100 };
@@ -45,7 +46,7 @@ namespace LegacyMissionImporter.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                     if (f.GetType().Name == "MessageBoxForm") { boxes++; f.Close(); }
-                    else if (dialog != null && f.GetType().Name == "DialogForm" && dialog(f)) f.Close();
+                    else if (dialog != null && f.GetType().Name == "DialogForm") dialog(f);
             };
             timer.Start();
             try { action(); }
@@ -74,18 +75,13 @@ namespace LegacyMissionImporter.Tests
         /// <summary>Writes a package as the editor does: eight strings, four blobs, then the objective strings.</summary>
         protected static string WritePackage(string name, string solFile, long cutTo = -1)
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mission");
+            string path = Path.GetFullPath(Guid.NewGuid().ToString("N") + ".mission");
             using (BinaryWriter bw = new BinaryWriter(File.Create(path)))
             {
                 foreach (string s in new[] { name, solFile, "2153", "stl07.tga", "4", "Pilot", "", "250" })
                     Globals.ExportString(bw, s);
                 foreach (string blob in new[] { "rule stl07 STL07", "script Stl07", "sol stl07", "<o>STL07_obj1</o>" })
-                {
-                    File.WriteAllText("blob.tmp", blob);
-                    using (BinaryReader br = new BinaryReader(File.OpenRead("blob.tmp")))
-                        Globals.ExportFile(bw, br);
-                }
-                File.Delete("blob.tmp");
+                    Globals.ExportFile(bw, new BinaryReader(new MemoryStream(Encoding.ASCII.GetBytes(blob))));
                 bw.Write(2);
                 foreach (string s in new[] { "STL07_obj1", "Rescue the crew.", "stl07_obj2", "Return <home>." })
                     Globals.ExportString(bw, s);
