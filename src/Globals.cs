@@ -119,7 +119,7 @@ public class Globals
                     b2[bytes_written++] = bytes[j];
             }
 
-            bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol/temp.bin", System.IO.FileMode.OpenOrCreate));
+            bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol/temp.bin", System.IO.FileMode.Create));
             bw.Write(b2, 0, bytes_written);
             bw.Close();
             if (File.Exists(file))

@@ -62,7 +62,7 @@ public class LocalizedStrings
     {
         // The temp file is the original path with "x" appended, for example "LabelMap_EN.xmlx".
         string tempFile = myfile + "x";
-        TextWriter textWriter = new StreamWriter(tempFile);
+        TextWriter textWriter = new StreamWriter(tempFile, false, System.Text.Encoding.GetEncoding(1252));
 
         textWriter.WriteLine("<?xml version=\"1.0\" encoding=\"windows-1252\"?>");
         textWriter.WriteLine("<Root_Element>");
@@ -91,6 +91,7 @@ public class LocalizedStrings
         catch (Exception ex)
         {
             MessageBox.Show(ex.ToString());
+            return;
         }
         try
         {

@@ -139,7 +139,7 @@ namespace LegacyMissionImporter
                 }
                 // The scratch file sol/temp.bin is created, copied over the target and deleted, so
                 // the sol folder must exist in the working directory.
-                bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol/temp.bin", System.IO.FileMode.OpenOrCreate));
+                bw = new System.IO.BinaryWriter(new System.IO.FileStream("sol/temp.bin", System.IO.FileMode.Create));
                 bw.Write(b2, 0, bytes_written);
                 bw.Close();
 

@@ -162,7 +162,8 @@ namespace LegacyMissionImporter
             textWriter.Close();
             try
             {
-                // Each replace step shows its own error and goes on to the next one.
+                // Each replace step shows its own error. A failed copy keeps the temp file, so the
+                // new campaign data is not lost.
                 if (File.Exists(realFile))
                     File.Delete(realFile);
             }
@@ -174,7 +175,7 @@ namespace LegacyMissionImporter
                 File.Copy(tempFile, realFile);
             }
             catch (Exception ex)
-            {  MessageBox.Show(ex.ToString()); }
+            {  MessageBox.Show(ex.ToString()); return; }
             try
             {
                 File.Delete(tempFile);

@@ -80,6 +80,7 @@ namespace LegacyMissionImporter.Tests
             using (Form1 form = StartForm())
             {
                 Find<TextBox>(form, "tbSource").Text = WritePackage("Deep Space Rescue", "stl07.sol");
+                File.WriteAllText("sol/temp.bin", new string('x', 100)); // left by an earlier failed run
                 Assert.Equal(1, CloseBoxes(Find<Button>(form, "btnGo").PerformClick));
 
                 Assert.Equal("rule STL14 STL14", File.ReadAllText("missions/stl14R.drl"));

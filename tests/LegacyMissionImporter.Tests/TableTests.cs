@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LegacyMissionImporter.Tests
 {
-    // The tables and helpers show a message box when they fail, so each test counts them and expects none.
+    // The tables and helpers show a message box when they fail, so each test counts them.
     public class TableTests : GameFolder
     {
         // Missions is internal to the program, so its static members are reached by reflection.
@@ -25,19 +25,38 @@ namespace LegacyMissionImporter.Tests
             {
                 LocalizedStrings strings = new LocalizedStrings();
                 strings.Load("Objectives_localized_Strings_EN.xml");
-                strings.Set("stl12_OBJ1", "Reach <the> \"outpost\" & wait.");
+                strings.Set("stl12_OBJ1", "Reach <the> \"outpost\" & wait, café.");
                 strings.Set("STL20_obj1", "New");
                 Assert.Null(strings.Get("stl12_OBJ1"));
                 Assert.Equal("New", strings.Get("STL20_obj1"));
                 strings.Save();
 
                 Assert.False(File.Exists("Objectives_localized_Strings_EN.xmlx"));
-                string[] lines = File.ReadAllLines("Objectives_localized_Strings_EN.xml");
-                Assert.Equal("\t<Entry id=\"STL12_obj1\">Reach &lt;the&gt; &quot;outpost&quot; &amp; wait.</Entry>", lines[2]);
+                string[] lines = File.ReadAllLines("Objectives_localized_Strings_EN.xml", Encoding.GetEncoding(1252));
+                Assert.Equal("\t<Entry id=\"STL12_obj1\">Reach &lt;the&gt; &quot;outpost&quot; &amp; wait, café.</Entry>", lines[2]);
                 Assert.Equal("\t<Entry id=\"STL20_obj1\">New</Entry>", lines[4]);
                 strings.Load(null);
-                Assert.Equal("Reach <the> \"outpost\" & wait.", strings.Get("STL12_obj1"));
+                Assert.Equal("Reach <the> \"outpost\" & wait, café.", strings.Get("STL12_obj1"));
             }));
+        }
+
+        [Fact]
+        public void FailedCopyKeepsTheTempFile()
+        {
+            Globals.LabelsEN = new LocalizedStrings();
+            Globals.LabelsEN.Load("LabelMap_EN.xml");
+            CallMissions("Load");
+            // A folder in place of each file, already holding the temp file's name, makes the copy fail.
+            foreach (string file in new[] { "LabelMap_EN.xml", "campaign/Legacy/LegacyMissions.xml" })
+            {
+                File.Delete(file);
+                Directory.CreateDirectory(file);
+                File.WriteAllText(file + "/" + Path.GetFileName(file) + "x", "");
+            }
+            Assert.Equal(2, CloseBoxes(() => { Globals.LabelsEN.Save(); CallMissions("Save"); }));
+
+            Assert.Contains("Border Watch", File.ReadAllText("LabelMap_EN.xmlx"));
+            Assert.Contains("BorderWatch", File.ReadAllText("campaign/Legacy/LegacyMissions.xmlx"));
         }
 
         [Fact]
@@ -79,6 +98,7 @@ namespace LegacyMissionImporter.Tests
                 Assert.Equal("stl15 STL07" + Environment.NewLine + "stl15" + Environment.NewLine, File.ReadAllText("a.txt"));
                 Assert.False(File.Exists("temp.txt"));
 
+                File.WriteAllText("sol/temp.bin", new string('x', 100)); // left by an earlier failed run
                 File.WriteAllBytes("b.bin", new byte[] { 0, (byte)'S', (byte)'t', (byte)'l', (byte)'7', 1, (byte)'s', (byte)'t', (byte)'l', (byte)'7' });
                 Globals.BinarySearchReplace("b.bin", "stl7", "STL15");
                 Assert.Equal("\0STL15\u0001STL15", Encoding.ASCII.GetString(File.ReadAllBytes("b.bin")));
