@@ -110,7 +110,7 @@ namespace LegacyMissionImporter
                     br.Read(bytes, 0, (int)length);
                     br.Close();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return;
                 }
@@ -220,10 +220,9 @@ namespace LegacyMissionImporter
             FileStream fs = null;
             try
             {
-                FileAttributes attr = FileAttributes.Normal;
                 // The read-only attribute is cleared because FileMode.Open with default access
                 // asks for read and write.
-                File.SetAttributes(file, attr);
+                File.SetAttributes(file, FileAttributes.Normal);
                 fs = new FileStream(file, FileMode.Open);
             }
             catch (Exception ex)
@@ -329,10 +328,9 @@ namespace LegacyMissionImporter
                 Globals.StringsEN.Set(newId, text);
             }
 
-            int index= -1;
             // If the slot is already in the campaign (possible when unused-only is off), that row
             // is overwritten; otherwise a new row is appended.
-            index = Missions.FindMission("stl"+newMissionFileName,true);
+            int index = Missions.FindMission("stl"+newMissionFileName,true);
             System.Data.DataRow row;
             if (index > -1)
                 row = Missions.table.Rows[index];
